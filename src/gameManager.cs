@@ -33,6 +33,8 @@ public class gameManager : MonoBehaviour
     public AudioClip fail_sound;
 
     public float firstcardtime;
+    // The cards not matched yet; matched ones still count in "cards" until they are destroyed.
+    public int cardsLeft;
     void Start()
     {
 
@@ -103,6 +105,8 @@ public class gameManager : MonoBehaviour
                 go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(hidden);
             }
         }
+
+        cardsLeft = GameObject.Find("cards").transform.childCount;
 
         // timeScale is reset here because a finished round left it at 0.
         Time.timeScale = 1;
@@ -232,10 +236,11 @@ public class gameManager : MonoBehaviour
             }
             firstcard.GetComponent<card>().destroyCard();
             secondcard.GetComponent<card>().destroyCard();
+            cardsLeft -= 2;
 
-            // Matched cards are destroyed only after 0.5 seconds, so a count of 2 means the pair
-            // just matched is the last one left.
-            if (GameObject.Find("cards").transform.childCount == 2)
+            // Matched cards are destroyed only after 0.5 seconds, so the clear is told by the cards
+            // left to match, not by the children of "cards".
+            if (cardsLeft == 0)
             {
 
                 float losetime = 30 - time;

@@ -186,6 +186,13 @@ public class GameTests
         Restart();
         Program.Do("normal");
         Assert.Equal("MainScene", SceneManager.loaded);
+
+        // The last pair goes before the pairs matched just before it are removed.
+        Restart();
+        Program.Do("easy");
+        Open(Pairs().SelectMany(p => p).ToArray());
+        Assert.True(g.endBtn.activeSelf);
+        Assert.Equal("2996", g.bestText.text);
     }
 
     [Fact]
