@@ -42,7 +42,7 @@ public class gameManager : MonoBehaviour
         {
             int[] array = { 0, 0, 1, 1, 2, 2, 3, 3 };
 
-            array = SuhffleArray<int>(array);
+            array = ShuffleArray<int>(array);
 
             for (int i = 0; i < 8; i++)
             {
@@ -66,7 +66,7 @@ public class gameManager : MonoBehaviour
         {
             int[] array = { 0, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5 };
 
-            array = SuhffleArray<int>(array);
+            array = ShuffleArray<int>(array);
 
             for (int i = 0; i < 12; i++)
             {
@@ -87,7 +87,7 @@ public class gameManager : MonoBehaviour
         {
             int[] array = { 0, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7 };
 
-            array = SuhffleArray<int>(array);
+            array = ShuffleArray<int>(array);
 
             for (int i = 0; i < 16; i++)
             {
@@ -337,7 +337,7 @@ public class gameManager : MonoBehaviour
     /// <summary>
     /// This is a Fisher–Yates shuffle. It changes the given array in place and also returns it.
     /// </summary>
-    public static T[] SuhffleArray<T>(T[] array)
+    public static T[] ShuffleArray<T>(T[] array)
     {
         // A new Random is created on each call, so calls made in quick succession may share a
         // time-based seed.

@@ -216,10 +216,10 @@ public class GameTests
     }
 
     [Fact]
-    public void SuhffleArrayReturnsTheSameValuesShuffledInPlace()
+    public void ShuffleArrayReturnsTheSameValuesShuffledInPlace()
     {
         int[] array = Enumerable.Range(0, 50).ToArray();
-        Assert.Same(array, gameManager.SuhffleArray(array));
+        Assert.Same(array, gameManager.ShuffleArray(array));
         Assert.Equal(Enumerable.Range(0, 50), array.OrderBy(v => v));
         Assert.NotEqual(Enumerable.Range(0, 50), array);
     }
