@@ -44,7 +44,7 @@ public class gameManager : MonoBehaviour
 
             array = ShuffleArray<int>(array);
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 GameObject go = Instantiate(this.card);
                 go.transform.parent = GameObject.Find("cards").transform;
@@ -68,7 +68,7 @@ public class gameManager : MonoBehaviour
 
             array = ShuffleArray<int>(array);
 
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 GameObject go = Instantiate(this.card);
                 go.transform.parent = GameObject.Find("cards").transform;
@@ -89,7 +89,7 @@ public class gameManager : MonoBehaviour
 
             array = ShuffleArray<int>(array);
 
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 GameObject go = Instantiate(this.card);
                 go.transform.parent = GameObject.Find("cards").transform;
