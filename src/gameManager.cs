@@ -52,14 +52,13 @@ public class gameManager : MonoBehaviour
                 // Column is i / 2 using integer division, and row is i % 2. For example, i=5 gives
                 // column 2 and row 1, placing the card at (0.7, -0.6).
                 float div = i / 2 * 1.4f - 2.1f;
-                float mod = (float) i % 2 * 1.4f - 2f;
+                float mod = i % 2 * 1.4f - 2f;
 
                 go.transform.position = new Vector3(div, mod ,0);
 
                 // The sprite name must equal the pair value, because isMatched compares sprite
                 // names and maps "0" to "5" onto team names.
-                string hidden = array[i].ToString();
-                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(hidden);
+                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(array[i].ToString());
             }
         }
         else if(difficulty.difficulty_level == 1)
@@ -76,11 +75,10 @@ public class gameManager : MonoBehaviour
                 // Three rows per column, so i=7 gives column 2 and row 1, placing the card at
                 // (0.7, -0.6).
                 float div = i / 3 * 1.4f - 2.1f;
-                float mod = (float) i % 3 * 1.4f - 2f;
+                float mod = i % 3 * 1.4f - 2f;
                 go.transform.position = new Vector3(div, mod, 0);
 
-                string hidden = array[i].ToString();
-                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(hidden);
+                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(array[i].ToString());
             }
         }
         else if(difficulty.difficulty_level == 2)
@@ -97,12 +95,11 @@ public class gameManager : MonoBehaviour
                 float div = i / 4 * 1.4f - 2.1f;
                 // Four rows per column, with the row offset shifted down to -3.4 so the taller
                 // grid fits.
-                float mod = (float) i % 4 * 1.4f - 3.4f;
+                float mod = i % 4 * 1.4f - 3.4f;
 
                 go.transform.position = new Vector3(div, mod, 0);
 
-                string hidden = array[i].ToString();
-                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(hidden);
+                go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(array[i].ToString());
             }
         }
 
