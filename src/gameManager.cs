@@ -51,10 +51,10 @@ public class gameManager : MonoBehaviour
 
                 // Column is i / 2 using integer division, and row is i % 2. For example, i=5 gives
                 // column 2 and row 1, placing the card at (0.7, -0.6).
-                float div = i / 2 * 1.4f - 2.1f;
-                float mod = i % 2 * 1.4f - 2f;
+                float x = i / 2 * 1.4f - 2.1f;
+                float y = i % 2 * 1.4f - 2f;
 
-                go.transform.position = new Vector3(div, mod ,0);
+                go.transform.position = new Vector3(x, y ,0);
 
                 // The sprite name must equal the pair value, because isMatched compares sprite
                 // names and maps "0" to "5" onto team names.
@@ -74,9 +74,9 @@ public class gameManager : MonoBehaviour
 
                 // Three rows per column, so i=7 gives column 2 and row 1, placing the card at
                 // (0.7, -0.6).
-                float div = i / 3 * 1.4f - 2.1f;
-                float mod = i % 3 * 1.4f - 2f;
-                go.transform.position = new Vector3(div, mod, 0);
+                float x = i / 3 * 1.4f - 2.1f;
+                float y = i % 3 * 1.4f - 2f;
+                go.transform.position = new Vector3(x, y, 0);
 
                 go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(array[i].ToString());
             }
@@ -92,12 +92,12 @@ public class gameManager : MonoBehaviour
                 GameObject go = Instantiate(this.card);
                 go.transform.parent = GameObject.Find("cards").transform;
 
-                float div = i / 4 * 1.4f - 2.1f;
+                float x = i / 4 * 1.4f - 2.1f;
                 // Four rows per column, with the row offset shifted down to -3.4 so the taller
                 // grid fits.
-                float mod = i % 4 * 1.4f - 3.4f;
+                float y = i % 4 * 1.4f - 3.4f;
 
-                go.transform.position = new Vector3(div, mod, 0);
+                go.transform.position = new Vector3(x, y, 0);
 
                 go.transform.Find("front").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(array[i].ToString());
             }
