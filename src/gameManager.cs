@@ -119,11 +119,10 @@ public class gameManager : MonoBehaviour
         // failed round cannot unlock the next level.
         if (time > 30)
         {
-            float losetime = 30 - time;
+            float losetime = 0;
             int score = 0;
 
-            losetime = 0;
-            countText.text = counter.ToString(); ;
+            countText.text = counter.ToString();
             losetimeText.text = losetime.ToString("N2");
             scoreText.text = score.ToString();
             endBtn.SetActive(true);
@@ -245,7 +244,7 @@ public class gameManager : MonoBehaviour
                 // left after 10 tries gives 1234 - 10 = 1224.
                 int score = System.Convert.ToInt32(losetime * 100 - counter);
 
-                countText.text = counter.ToString(); ;
+                countText.text = counter.ToString();
                 losetimeText.text = losetime.ToString("N2");
                 scoreText.text = score.ToString();
                 endBtn.SetActive(true);
